@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.IO;
 using MQ;
+using IBM.WMQ;
 
 namespace MQSOAP
 {

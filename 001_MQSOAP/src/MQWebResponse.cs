@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using MQ;
+using IBM.WMQ;
 
 namespace MQSOAP
 {

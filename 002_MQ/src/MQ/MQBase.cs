@@ -7,7 +7,7 @@ namespace MQ {
 	/// <summary>
 	/// Summary description for MQBase.
 	/// </summary>
-	internal class MQBase {
+	internal class MQBase : MQC {
     
 		static ASCIIEncoding encoder = null;
         

@@ -1,3 +1,5 @@
+using IBM.WMQ;
+
 namespace MQ
 {
     /// <summary>
