@@ -132,7 +132,8 @@ namespace MQSOAP
 			{
                 callMonitor monitor = new callMonitor("MQWebResponse.Headers.get");
                 monitor.endTrace();
-				return null;
+				// A reply carries no headers; the SOAP client proxy reads Content-Encoding here.
+				return new WebHeaderCollection();
 			}
 		}
 

@@ -206,9 +206,13 @@ public class MQWorker : SimpleWorkerRequest
 	
 	public override string GetKnownRequestHeader(int index)
 	{
+               // The runtime reads no body unless Content-Length (index 11) is answered with the
+               // message length.
+               if (index == HeaderContentLength)
+			return _msglength.ToString();
                string contenttype = null;
                 // Index 12 is the Content-Type slot among known request headers; every other known
-                // header is reported as absent.
+                // header but Content-Length is reported as absent.
                 if (index == 12 )
 			contenttype = "text/xml; charset=utf-8";
 		return contenttype;

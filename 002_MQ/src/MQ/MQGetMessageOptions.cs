@@ -75,7 +75,7 @@ namespace MQ
         // Output
         public string ResolvedQueueName
         {
-             get {return "todo mqmd.ResolvedQueueName not impl todo tring";}
+             get {return MQBase.ASCIIBufferToString(mqGMO.resolvedQName,MQC.MQ_Q_NAME_LENGTH);}
         }
 
     }

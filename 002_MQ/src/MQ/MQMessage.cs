@@ -473,9 +473,10 @@ namespace MQ
 		public String ApplicationOriginData
 		{
 			get	{ 
-				return "todo mqmd.ApplicationOriginData not string" ;
+				return new String(mqmd.applOriginData);
       }
 			set	{
+				mqmd.applOriginData = value.PadRight(MQBase.MQ_APPL_ORIGIN_DATA_LENGTH,'\0').ToCharArray(0,MQBase.MQ_APPL_ORIGIN_DATA_LENGTH);
       }
 		}
 

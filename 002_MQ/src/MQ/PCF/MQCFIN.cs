@@ -22,7 +22,7 @@ namespace MQ.PCF {
 		}
 
 		public MQCFIN(MQMessage message) {
-			throw new Exception("Not yet implemented");
+			Initialize(message);
 		}
 
 		public override int GetParameter() {
@@ -30,11 +30,11 @@ namespace MQ.PCF {
 		}
 
 		public override string GetStringValue() {
-			throw new Exception("Not yet implemented");
+			return value.ToString();
 		}
             
 		public override int GetType() {
-			throw new Exception("Not yet implemented");
+			return MQC.MQCFT_INTEGER;
 		}
         
 		public override Object GetValue() {
@@ -42,7 +42,11 @@ namespace MQ.PCF {
 		}
 
 		public override void Initialize(MQMessage message) {
-			throw new Exception("Not yet implemented");
+			// Discards the type and the fixed length fields.
+			message.ReadInt32();
+			message.ReadInt32();
+			parameter = message.ReadInt32();
+			value = message.ReadInt32();
 		}
 
 		public void SetValue(int value) {

@@ -58,8 +58,11 @@ namespace MQ.PCF {
 			return max;
 		}
 	
+		/// <summary>
+		/// The 24-byte header plus every string padded to the longest, as Write writes them.
+		/// </summary>
 		public override int Size() {
-			throw new Exception("Not yet implemented");
+			return 24 + strings.Length * MaxStringSize();
 		}
 
 		public override int Write(MQMessage message) {

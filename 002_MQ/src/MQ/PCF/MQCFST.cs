@@ -20,6 +20,10 @@ namespace MQ.PCF {
 		}
 
 		public MQCFST(MQMessage message) {
+			Initialize(message);
+		}
+
+		public override void Initialize(MQMessage message) {
 			message.ReadInt32();
 			int length = message.ReadInt32();
 			parameter = message.ReadInt32();
@@ -53,10 +57,6 @@ namespace MQ.PCF {
 
 		public override Object GetValue() {
 			return text;
-		}
-
-		public override void Initialize(MQMessage message) {
-			throw new Exception("Not yet implemented");
 		}
 
 		public void SetString(string text) {
