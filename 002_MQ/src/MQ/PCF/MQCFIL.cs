@@ -70,7 +70,8 @@ namespace MQ.PCF {
 		}
 
 		public override void Initialize(MQMessage message) {
-			// Discards the type field, which NextParameter has already matched.
+			// Discards the type field, which NextParameter has already matched, and the length,
+			// which follows from the count.
 			message.ReadInt32();
 			message.ReadInt32();
 			parameter = message.ReadInt32();
