@@ -23,6 +23,9 @@ namespace Tests
 				StringBuilder answers = new StringBuilder();
 				Assert.Equal(0, Programs.Run(answers, Path.Combine(Programs.Bin, "Client.exe")));
 				Assert.Equal("Hello, world\nHello, MQ\n5\n\n", answers.ToString().Replace("\r", ""));
+				MQQueueManager qmgr = new MQQueueManager("QM1");
+				Assert.Equal(0, qmgr.AccessQueue("MQSOAP.RESPONSE.QUEUE", IBM.WMQ.MQC.MQOO_INQUIRE).OpenOutputCount);
+				qmgr.Disconnect();
 
 				using (TcpClient client = new TcpClient("127.0.0.1", 9978))
 					client.GetStream().Write(Encoding.ASCII.GetBytes("!end!"), 0, 5);

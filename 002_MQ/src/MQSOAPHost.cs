@@ -172,6 +172,8 @@ public class MQSOAPHost : MarshalByRefObject
 	         msg2.Format = MQFMT_STRING;
 	         msg2.Write(reply,reply.GetLength(0));
 	         queue2.Put(msg2,putmsgoptions);
+	         // Closed after each reply, or the open handles run out after a few hundred requests.
+	         queue2.Close();
 	         // One commit covers both the request get and the reply put, so neither takes effect
 	         // without the other.
 	         qm.Commit();
