@@ -81,7 +81,7 @@ namespace Tests
 		[Fact]
 		public void UrlOptionsChooseTheManagerTheReplyQueueAndTheTimeout()
 		{
-			using (Stub stub = new Stub("MY.REPLY"))
+			using (Stub stub = new Stub())
 			{
 				Directory.CreateDirectory(Path.Combine(stub.Root, "QM2", "REQUEST"));
 				Directory.CreateDirectory(Path.Combine(stub.Root, "QM2", "MY.REPLY"));
