@@ -413,7 +413,7 @@ void MQGET(MQLONG hConn, MQLONG hObj, MQMD *md, MQGMO *gmo, MQLONG bufferLength,
 		if (attribute(o, known(o, 9), NULL) == 1) FAIL(2, 2016);
 		if (take(o, hConn, md, gmo, bufferLength, buffer, dataLength, cc, rc)) goto out;
 		clock_gettime(CLOCK_MONOTONIC, &now);
-		long waited = (now.tv_sec - start.tv_sec) * 1000 + (now.tv_nsec - start.tv_nsec) / 1000000;
+		long waited = ((now.tv_sec - start.tv_sec) * 1000000000LL + now.tv_nsec - start.tv_nsec) / 1000000;
 		if (!(gmo->Options & MQGMO_WAIT) || (gmo->WaitInterval >= 0 && waited >= gmo->WaitInterval))
 			FAIL(2, 2033);
 		pthread_mutex_unlock(&lock);
