@@ -177,8 +177,12 @@ static int countFiles(const char *dir, char kind) {
 	return count;
 }
 
+static int connected(int hConn) {
+	return hConn >= 1 && hConn < HANDLES && conns[hConn].used;
+}
+
 static struct obj *object(int hConn, int hObj, MQLONG *rc) {
-	if (hConn < 1 || hConn >= HANDLES || !conns[hConn].used) { *rc = 2018; return NULL; }
+	if (!connected(hConn)) { *rc = 2018; return NULL; }
 	if (hObj < 1 || hObj >= HANDLES || !objs[hObj].used || objs[hObj].hconn != hConn) { *rc = 2019; return NULL; }
 	return &objs[hObj];
 }
@@ -222,18 +226,23 @@ static void endWork(int hConn, int commit) {
 	}
 }
 
+/* The file that marks handle hObj open for input ('i') or output ('o'). */
+static void markPath(char *path, int hObj, char kind) {
+	snprintf(path, PATH_MAX, "%s/%c%d-%d", objs[hObj].dir, kind, getpid(), hObj);
+}
+
 static void closeObject(int hObj) {
 	char path[PATH_MAX];
-	snprintf(path, sizeof path, "%s/i%d-%d", objs[hObj].dir, getpid(), hObj);
+	markPath(path, hObj, 'i');
 	unlink(path);
-	snprintf(path, sizeof path, "%s/o%d-%d", objs[hObj].dir, getpid(), hObj);
+	markPath(path, hObj, 'o');
 	unlink(path);
 	objs[hObj].used = 0;
 }
 
-static void mark(struct obj *o, char kind, int hObj) {
+static void mark(int hObj, char kind) {
 	char path[PATH_MAX];
-	snprintf(path, sizeof path, "%s/%c%d-%d", o->dir, kind, getpid(), hObj);
+	markPath(path, hObj, kind);
 	close(open(path, O_WRONLY | O_CREAT, 0644));
 }
 
@@ -260,7 +269,7 @@ out:
 void MQDISC(MQLONG *hConn, MQLONG *cc, MQLONG *rc) {
 	pthread_mutex_lock(&lock);
 	*cc = 0; *rc = 0;
-	if (*hConn < 1 || *hConn >= HANDLES || !conns[*hConn].used) FAIL(2, 2018);
+	if (!connected(*hConn)) FAIL(2, 2018);
 	endWork(*hConn, 1);
 	for (int o = 1; o < HANDLES; o++)
 		if (objs[o].used && objs[o].hconn == *hConn) closeObject(o);
@@ -274,7 +283,7 @@ void MQOPEN(MQLONG hConn, MQOD *od, MQLONG options, MQLONG *hObj, MQLONG *cc, MQ
 	char queue[NAME + 1], qmgr[NAME + 1], dir[PATH_MAX];
 	pthread_mutex_lock(&lock);
 	*cc = 0; *rc = 0;
-	if (hConn < 1 || hConn >= HANDLES || !conns[hConn].used) FAIL(2, 2018);
+	if (!connected(hConn)) FAIL(2, 2018);
 	int h = 1;
 	while (h < HANDLES && objs[h].used) h++;
 	if (h == HANDLES) FAIL(2, 2017);
@@ -297,8 +306,8 @@ void MQOPEN(MQLONG hConn, MQOD *od, MQLONG options, MQLONG *hObj, MQLONG *cc, MQ
 	o->used = 1; o->hconn = hConn; o->type = od->ObjectType; o->options = options;
 	snprintf(o->name, sizeof o->name, "%s", queue);
 	snprintf(o->qmgr, sizeof o->qmgr, "%s", qmgr);
-	if (options & MQOO_INPUT) mark(o, 'i', h);
-	if (options & MQOO_OUTPUT) mark(o, 'o', h);
+	if (options & MQOO_INPUT) mark(h, 'i');
+	if (options & MQOO_OUTPUT) mark(h, 'o');
 	putName(od->ResolvedQName, queue, NAME);
 	putName(od->ResolvedQMgrName, qmgr, NAME);
 	*hObj = h;
@@ -465,7 +474,7 @@ void MQSET(MQLONG hConn, MQLONG hObj, MQLONG count, MQLONG *selectors, MQLONG in
 static void finish(MQLONG hConn, MQLONG *cc, MQLONG *rc, int commit) {
 	pthread_mutex_lock(&lock);
 	*cc = 0; *rc = 0;
-	if (hConn < 1 || hConn >= HANDLES || !conns[hConn].used) { *cc = 2; *rc = 2018; }
+	if (!connected(hConn)) { *cc = 2; *rc = 2018; }
 	else endWork(hConn, commit);
 	pthread_mutex_unlock(&lock);
 }
