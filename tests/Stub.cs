@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Text;
 using Xunit;
 
 // The stand-in's root is a process-wide setting, and the server tests share port 9978.
@@ -27,10 +29,7 @@ namespace Tests
 			Directory.Delete(Root, true);
 		}
 	}
-}
 
-namespace Tests
-{
 	/// <summary>
 	/// Runs the programs under mono as a user would, with the stand-in's root and libraries.
 	/// </summary>
@@ -55,9 +54,9 @@ namespace Tests
 		/// <summary>
 		/// Starts mono on the program with standard input kept open and the output collected.
 		/// </summary>
-		public static System.Diagnostics.Process Start(System.Text.StringBuilder output, string program, params string[] args)
+		public static Process Start(StringBuilder output, string program, params string[] args)
 		{
-			System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo("mono",
+			ProcessStartInfo info = new ProcessStartInfo("mono",
 				"\"" + program + "\" " + string.Join(" ", args));
 			info.UseShellExecute = false;
 			info.RedirectStandardInput = true;
@@ -65,7 +64,7 @@ namespace Tests
 			info.EnvironmentVariables["LD_LIBRARY_PATH"] = Bin;
 			info.EnvironmentVariables["MQSTUB_ROOT"] = Environment.GetEnvironmentVariable("MQSTUB_ROOT");
 			info.EnvironmentVariables["MQSTUB_DEFAULT_QMGR"] = "QM1";
-			System.Diagnostics.Process process = System.Diagnostics.Process.Start(info);
+			Process process = Process.Start(info);
 			process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
 			process.BeginOutputReadLine();
 			return process;
@@ -74,9 +73,9 @@ namespace Tests
 		/// <summary>
 		/// Runs the program to its end and returns its exit code.
 		/// </summary>
-		public static int Run(System.Text.StringBuilder output, string program, params string[] args)
+		public static int Run(StringBuilder output, string program, params string[] args)
 		{
-			System.Diagnostics.Process process = Start(output, program, args);
+			Process process = Start(output, program, args);
 			Assert.True(process.WaitForExit(120000), "ended in time");
 			process.WaitForExit();
 			return process.ExitCode;
