@@ -39,6 +39,16 @@ namespace Tests
 			Assert.Equal("hello", PCFParameter.NextParameter(message).GetValue());
 			Assert.Equal(new[] {"a  ", "abc", "ab "}, PCFParameter.NextParameter(message).GetValue());
 			Assert.Equal(new[] {7, -8, 9}, PCFParameter.NextParameter(message).GetValue());
+
+			// A string list whose length field counts padding after the strings.
+			message = Ints(6, 28, 3003, 0, 1, 3);
+			message.Seek(24);
+			message.WriteString("abc");
+			message.Write(new byte[1]);
+			new MQCFIN(1001, 42).Write(message);
+			message.Seek(0);
+			Assert.Equal(new[] {"abc"}, PCFParameter.NextParameter(message).GetValue());
+			Assert.Equal(42, PCFParameter.NextParameter(message).GetValue());
 		}
 
 		static MQMessage Ints(params int[] fields)

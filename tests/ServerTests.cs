@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using MQ;
@@ -27,6 +30,10 @@ namespace Tests
 				Assert.Equal(0, qmgr.AccessQueue("MQSOAP.RESPONSE.QUEUE", IBM.WMQ.MQC.MQOO_INQUIRE).OpenOutputCount);
 				qmgr.Disconnect();
 
+				IPAddress outside = NetworkInterface.GetAllNetworkInterfaces()
+					.SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(a => a.Address)
+					.First(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a));
+				Assert.Throws<SocketException>(() => new TcpClient(outside.ToString(), 9978));
 				using (TcpClient client = new TcpClient("127.0.0.1", 9978))
 					client.GetStream().Write(Encoding.ASCII.GetBytes("!end!"), 0, 5);
 				Assert.True(server.WaitForExit(30000), "server stopped");

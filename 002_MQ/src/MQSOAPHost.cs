@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Net;
 using System.Net.Sockets;
 using System.IO;
 using MQ;
@@ -37,7 +38,9 @@ public class MQSOAPHost : MarshalByRefObject
     public static void exit_check2()
     {
         int port = 9978;
-        TcpListener server = new TcpListener(port);
+        // Only this machine may send the stop text.
+        TcpListener server = new TcpListener(IPAddress.Loopback, port);
+        TcpClient client = null;
         server.Start();
         try
         {
@@ -45,7 +48,7 @@ public class MQSOAPHost : MarshalByRefObject
             {
                 // Blocks until a connection arrives, so a pending accept keeps this thread alive
                 // even after the console sets the flag.
-                TcpClient client = server.AcceptTcpClient();
+                client = server.AcceptTcpClient();
                 NetworkStream stream = client.GetStream();
                 byte[] bytes = new byte[client.ReceiveBufferSize];
                 stream.Read(bytes, 0, client.ReceiveBufferSize);
@@ -54,11 +57,17 @@ public class MQSOAPHost : MarshalByRefObject
                     finished = 1;
                  client.Close();
             }
-            server.Stop();
         }
         catch (Exception e)
         {
             Console.WriteLine("Exception in exit_check2 thread: " + e.ToString());
+        }
+        // A client that fails the read ends this thread too, so both are released here.
+        finally
+        {
+            if (client != null)
+                client.Close();
+            server.Stop();
         }
     }
 
@@ -181,10 +190,13 @@ public class MQSOAPHost : MarshalByRefObject
 
 	   catch(Exception e) {
 		Console.WriteLine("Unable to put reply message to " + msg.ReplyToQMgrName + ": " + e.ToString());
+		// Backed out before the disconnect below, which would commit the get.
+		qm.Backout();
 		break;
 	   }
 	}
 
+       QMDisconnect();
 
        return;
 

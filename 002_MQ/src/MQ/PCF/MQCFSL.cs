@@ -45,6 +45,12 @@ namespace MQ.PCF {
 			strings = new String[stringCount];
 			for (int i = 0; i < stringCount; i++)
 				strings[i] = message.ReadString(stringLength);
+
+			// The length field covers any padding after the strings; skipping it leaves the
+			// offset at the next parameter.
+			int skip = length - (24 + stringCount * stringLength);
+			if (skip > 0)
+				message.SkipBytes(skip);
 		}
         
 		/// <summary>
