@@ -94,8 +94,29 @@ namespace Tests
 				Send(request.GetRequestStream(), "unanswered");
 				WebResponse response = request.GetResponse();
 				DateTime start = DateTime.Now;
-				Assert.Null(response.GetResponseStream());
+				Assert.Equal(2033, Assert.Throws<MQException>(() => response.GetResponseStream()).Reason);
 				Assert.True(DateTime.Now - start >= TimeSpan.FromMilliseconds(700));
+			}
+		}
+
+		[Fact]
+		public void MQFailuresAndClientConnectionsReachTheCaller()
+		{
+			using (new Stub("REQUEST"))
+			{
+				WebRequest request = WebRequest.Create("wmq:NO.SUCH.QUEUE");
+				Send(request.GetRequestStream(), "question");
+				Assert.Equal(2085, Assert.Throws<MQException>(() => request.GetResponse()).Reason);
+				Send(request.GetRequestStream(), "question");
+				IAsyncResult pending = request.BeginGetResponse(null, null);
+				Assert.Equal(2085, Assert.Throws<MQException>(() => request.EndGetResponse(pending)).Reason);
+
+				request = WebRequest.Create("wmq:REQUEST?clientConnection=host(1414),clientChannel=CHANNEL");
+				Send(request.GetRequestStream(), "question");
+				Assert.Equal("Not Implemented", Assert.Throws<Exception>(() => request.GetResponse()).Message);
+				MQQueueManager qmgr = new MQQueueManager("QM1");
+				Assert.Equal(0, qmgr.AccessQueue("REQUEST", MQC.MQOO_INQUIRE).CurrentDepth);
+				qmgr.Disconnect();
 			}
 		}
 

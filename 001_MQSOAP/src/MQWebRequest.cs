@@ -242,7 +242,7 @@ namespace MQSOAP
 
 			// A queue manager name from the connectQueueManager option. When it is absent, the
 			// null name is passed on to the MQ library.
-			MQQueueManager qmgr = new MQQueueManager(this.connectQueueManager);
+			MQQueueManager qmgr = connectQMgr();
 			MQMessage out_msg;
 
 			try
@@ -264,10 +264,10 @@ namespace MQSOAP
 			}
 			catch(MQException MQEvar)
 			{
-				// MQ errors are written to the console and reported as a null response, not
-				// thrown. The finally block still disconnects.
+				// MQ errors are written to the console and passed on to the caller. The finally
+				// block still disconnects.
 				System.Console.WriteLine("MQ Exception in GetResponse(): "+MQEvar.ToString()); 
-				return null;
+				throw;
 			}
 			finally
 			{
@@ -282,6 +282,20 @@ namespace MQSOAP
 			return webres;
 		}
 
+
+		/// <summary>
+		/// A clientConnection option connects through the client bindings with its channel,
+		/// otherwise the local bindings are used.
+		/// </summary>
+		internal MQQueueManager connectQMgr()
+		{
+            callMonitor monitor = new callMonitor("MQWebRequest.connectQMgr");
+            MQQueueManager qmgr = (clientConnection == "") ? new MQQueueManager(connectQueueManager)
+                : new MQQueueManager(connectQueueManager, clientChannel, clientConnection);
+
+            monitor.endTrace();
+			return qmgr;
+		}
 
 		~MQWebRequest()
 		{
@@ -349,7 +363,7 @@ namespace MQSOAP
 			out_bufm = m_RequestStream.ToArray();
 			m_RequestStream = null;
 
-			MQQueueManager qmgr = new MQQueueManager(this.connectQueueManager);
+			MQQueueManager qmgr = connectQMgr();
 			MQMessage out_msg;
 
 			try
@@ -371,7 +385,7 @@ namespace MQSOAP
 			catch(MQException MQEvar)
 			{
 				System.Console.WriteLine("MQ Exception in GetResponse(): "+MQEvar.ToString()); 
-				return null;
+				throw;
 			}
 			finally
 			{

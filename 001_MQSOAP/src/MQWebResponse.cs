@@ -32,7 +32,7 @@ namespace MQSOAP
 
 				// MQ code: message queue code to retrieve message
 
-				MQQueueManager qmgr = new MQQueueManager(m_request.connectQueueManager);
+				MQQueueManager qmgr = m_request.connectQMgr();
 
 				try
 				{
@@ -47,7 +47,7 @@ namespace MQSOAP
 					gmo.MatchOptions = MQC.MQMO_MATCH_CORREL_ID;
 					gmo.Options |= MQC.MQGMO_WAIT;
                     // Waits up to the request Timeout in milliseconds. No matching reply within it
-                    // raises an MQException, and this method then returns null.
+                    // raises an MQException, which is passed on to the caller.
                     gmo.WaitInterval = m_request.Timeout;
 
 					queue.Get(msg, gmo);
@@ -63,7 +63,7 @@ namespace MQSOAP
 				catch(MQException MQEvar)
 				{
 					System.Console.WriteLine("MQ Exception in GetResponseStream(): "+MQEvar.ToString());
-					return null;
+					throw;
 				}
 				finally
 				{
@@ -74,7 +74,7 @@ namespace MQSOAP
 			{
 				System.Console.WriteLine("error in GetResponseStream: "+E.ToString());
                 monitor.endTrace();
-                return null;
+                throw;
 			}
 		}
 
