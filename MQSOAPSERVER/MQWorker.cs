@@ -179,8 +179,7 @@ public class MQWorker : SimpleWorkerRequest
 
 	public override string GetHttpVerbName()
 	{
-		string method = "POST";
-		return method;
+		return "POST";
 	}
 
 	public override byte[] GetPreloadedEntityBody() 
@@ -190,8 +189,7 @@ public class MQWorker : SimpleWorkerRequest
 
 	public override bool IsEntireEntityBodyIsPreloaded()
 	{
-		bool rc = true;
-		return rc;
+		return true;
 	}
 
 	/// <summary>
@@ -206,14 +204,12 @@ public class MQWorker : SimpleWorkerRequest
 	
 	public override string GetKnownRequestHeader(int index)
 	{
-               // The runtime reads no body unless Content-Length (index 11) is answered with the
-               // message length.
+               // The runtime reads no body unless Content-Length is answered with the message length.
                if (index == HeaderContentLength)
 			return _msglength.ToString();
                string contenttype = null;
-                // Index 12 is the Content-Type slot among known request headers; every other known
-                // header but Content-Length is reported as absent.
-                if (index == 12 )
+                // Content-Type is answered too; every other known header is reported as absent.
+                if (index == HeaderContentType)
 			contenttype = "text/xml; charset=utf-8";
 		return contenttype;
 	}
