@@ -40,7 +40,7 @@ namespace MQ
 			mqmd.feedback = MQBase.MQFB_NONE;
 			mqmd.encoding = MQBase.MQENC_NATIVE;
 			mqmd.codedCharacterSetId = MQBase.MQCCSI_Q_MGR;
-			mqmd.format = MQBase.StringToASCIIBuffer("        ",8);
+			mqmd.format = MQBase.StringToASCIIBuffer("        ",MQBase.MQ_FORMAT_LENGTH);
 			mqmd.priority = MQBase.MQPRI_PRIORITY_AS_Q_DEF;
 			mqmd.persistence = 2;
 			mqmd.msgId = new byte[MQBase.MQ_MSG_ID_LENGTH];
@@ -53,7 +53,7 @@ namespace MQ
 			mqmd.applIdentityData = MQBase.StringToASCIIBuffer("",MQBase.MQ_APPL_IDENTITY_DATA_LENGTH);
 			mqmd.putApplType = MQBase.MQAT_NO_CONTEXT;
 			mqmd.putApplName = MQBase.StringToASCIIBuffer("",MQBase.MQ_PUT_APPL_NAME_LENGTH);
-			mqmd.putDate = MQBase.StringToASCIIBuffer("",12);
+			mqmd.putDate = MQBase.StringToASCIIBuffer("",MQBase.MQ_PUT_DATE_LENGTH);
 			mqmd.putTime = MQBase.StringToASCIIBuffer("",MQBase.MQ_PUT_TIME_LENGTH);
 			mqmd.applOriginData = new char[MQBase.MQ_APPL_ORIGIN_DATA_LENGTH];
        
@@ -363,7 +363,7 @@ namespace MQ
 				// putTime, giving a 16-character string. The last two digits are hundredths of a
 				// second. ParseExact throws FormatException if these fields do not hold digits in
 				// that layout.
-				string dtstr= encoder.GetString(mqmd.putDate,0,8)+encoder.GetString(mqmd.putTime,0,8);
+				string dtstr= encoder.GetString(mqmd.putDate,0,MQBase.MQ_PUT_DATE_LENGTH)+encoder.GetString(mqmd.putTime,0,MQBase.MQ_PUT_TIME_LENGTH);
 				// A fixed culture keeps the parse independent of the thread's current culture.
 				CultureInfo enUSCulture = new CultureInfo("en-US");
 				return DateTime.ParseExact(dtstr, "yyyyMMddHHmmssff",enUSCulture);

@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 
 namespace MQ
 {
@@ -36,7 +35,6 @@ namespace MQ
 			objectName=queueName;
 			objectType = MQBase.MQOT_Q;
 			int compCode, reason;
-			ASCIIEncoding encoder = new ASCIIEncoding();
 			CloseOptions = 0;
 			MQBase.MQOD mqod = new MQBase.MQOD();
 
@@ -133,7 +131,7 @@ namespace MQ
 			// With a size given, one call is made. The returned data length then replaces
 			// maxMsgSize and limits what is copied into the message.
 			if (maxMsgSize>0) {
-				msgBuffer =new byte[(int)maxMsgSize];
+				msgBuffer =new byte[maxMsgSize];
 				if (qMgr.IsClient)
 					MQClient.MQGET(qMgr.hConn,objectHandle,ref message.mqmd,ref gmo.mqGMO,maxMsgSize,msgBuffer,out maxMsgSize,out compCode,out reason);
 				else
