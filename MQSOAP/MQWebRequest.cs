@@ -188,7 +188,7 @@ namespace MQSOAP
 		public static void Register()
 		{
             callMonitor monitor = new callMonitor("MQWebRequest.Register");
-            bool b = WebRequest.RegisterPrefix("WMQ",new MQWebRequest(new Uri("wmq://dummy")));
+            WebRequest.RegisterPrefix("WMQ",new MQWebRequest(new Uri("wmq://dummy")));
             monitor.endTrace();
 		}
 
@@ -412,10 +412,7 @@ namespace MQSOAP
 		{
             callMonitor monitor = new callMonitor("MQWebRequest.EndGetRequestStream");
             if (asyncResult == null)
-			{
-				ArgumentNullException e = new ArgumentNullException("asyncResult");
-				throw e;
-			}
+				throw new ArgumentNullException("asyncResult");
 
 			// EndInvoke blocks anyway. This wait only completes the async handle first.
 			if (asyncResult.IsCompleted == false)
@@ -441,10 +438,7 @@ namespace MQSOAP
 		{
             callMonitor monitor = new callMonitor("MQWebRequest.EndGetResponse");
             if (asyncResult == null)
-			{
-				ArgumentNullException e =  new ArgumentNullException("asyncResult");
-				throw e;
-			}
+				throw new ArgumentNullException("asyncResult");
 
 			if (asyncResult.IsCompleted == false)
 				asyncResult.AsyncWaitHandle.WaitOne();

@@ -27,7 +27,6 @@ namespace MQSOAP
 		{
             callMonitor monitor = new callMonitor("MQWebResponse.GetResponseStream");
             try{
-				byte[] bufm;
 				MemoryStream bufmem = new MemoryStream();
 
 				// MQ code: message queue code to retrieve message
@@ -53,7 +52,6 @@ namespace MQSOAP
 					queue.Get(msg, gmo);
 					queue.Close();
 
-					bufm = msg.GetBuffer();
 					bufmem.Write(msg.GetBuffer(), 0, msg.GetBuffer().GetLength(0));
 					// Rewound so the caller reads the reply from the start.
 					bufmem.Seek(0, SeekOrigin.Begin);
