@@ -23,17 +23,17 @@ public int ProcessRequest (String page, String olduri, String newuri, String out
 {
 String buffer ;
 // The page response is captured in memory instead of being sent over HTTP.
-StringWriter sw2 = new StringWriter();
+StringWriter sw = new StringWriter();
 // The "WSDL" query string makes the service page return its service description.
-SimpleWorkerRequest swr2 = new SimpleWorkerRequest(page, "WSDL", sw2);
+SimpleWorkerRequest swr = new SimpleWorkerRequest(page, "WSDL", sw);
 
-HttpRuntime.ProcessRequest(swr2);
+HttpRuntime.ProcessRequest(swr);
 
 // Put the result of the http call into buffer
-buffer = sw2.ToString();
+buffer = sw.ToString();
 
-sw2.Flush();
-sw2.Close();
+sw.Flush();
+sw.Close();
 
 // replace old uri with new URI
 String buffer2;

@@ -49,8 +49,8 @@ return(3);
 String applicationhostclass="MQSOAPHost";
 // Looked up by name in this assembly, so renaming the class without updating the string gives exit
 // code 4.
-Type t3 = Type.GetType(applicationhostclass);
-if (t3==null)
+Type hosttype = Type.GetType(applicationhostclass);
+if (hosttype==null)
 {
 Console.WriteLine("Could not find ApplicationHost class "+applicationhostclass);
 return (4);
@@ -62,14 +62,14 @@ FileInfo file_info = new FileInfo(args[1]);
 String page = file_info.Name ;
 String path = file_info.DirectoryName;
 String outputfile = args[2];
-String vdir2="/toBeReplaced";
+String vdir="/toBeReplaced";
 // Must match the service address ASP.NET writes into the generated WSDL, so the virtual directory
 // here and the one passed to CreateApplicationHost have to stay the same.
-String oldurl = "http://127.0.0.1" + vdir2 +"/" + page;
+String oldurl = "http://127.0.0.1" + vdir +"/" + page;
 
 // The host runs in a new application domain rooted at the service's directory, so the service must
 // be found relative to that path.
-MQSOAPHost myHost = (MQSOAPHost) ApplicationHost.CreateApplicationHost(t3,vdir2,path);
+MQSOAPHost myHost = (MQSOAPHost) ApplicationHost.CreateApplicationHost(hosttype,vdir,path);
 rc = myHost.ProcessRequest (page,oldurl,mqurl,outputfile);
 
 }
